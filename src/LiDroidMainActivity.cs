@@ -9,8 +9,6 @@ using Android.Webkit;
 using Android.Widget;
 using com.companyname.lisaexctractor;
 
-using Java.Interop;
-using Meltalor.Core;
 using Meltalor.Extractor.App;
 using PortableStorage.Droid;
 using System.Threading.Tasks;
