@@ -568,8 +568,20 @@ namespace Meltalor.Extractor.Droid
 
         private Android.App.NotificationManager notifyManager => (Android.App.NotificationManager)this.GetSystemService(Android.Content.Context.NotificationService);
 
+        /// <summary>
+        /// Saves the message's notification as the last one before showing it, so a tap finds it;
+        /// a message without a notification part shows nothing.
+        /// </summary>
         public override void OnMessageReceived(Firebase.Messaging.RemoteMessage message)
         {
+            var notification = message.GetNotification();
+            if (notification == null)
+            {
+                return;
+            }
+
+            new NotificationData { Title = notification.Title, Body = notification.Body, ImageUrl = notification.ImageUrl?.ToString() }.Save(this).Wait();
+            sendNotification(notification);
         }
 
         /// <summary>
