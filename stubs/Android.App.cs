@@ -148,12 +148,9 @@ namespace Android.App
         public string Title { get; private set; }
         public string Text { get; private set; }
         public string SubText { get; private set; }
-        public int SmallIcon { get; private set; }
         public int ProgressMax { get; private set; }
         public int Progress { get; private set; }
         public bool Ongoing { get; private set; }
-        public bool AutoCancel { get; private set; }
-        public NotificationVisibility Visibility { get; private set; }
         public PendingIntent ContentIntent { get; private set; }
         public List<Action> Actions { get; private set; } = new();
 
@@ -170,11 +167,11 @@ namespace Android.App
             public Builder SetContentTitle(string title) => Set(n => n.Title = title);
             public Builder SetContentText(string text) => Set(n => n.Text = text);
             public Builder SetSubText(string text) => Set(n => n.SubText = text);
-            public Builder SetSmallIcon(int icon) => Set(n => n.SmallIcon = icon);
+            public Builder SetSmallIcon(int icon) => this;
             public Builder SetProgress(int max, int progress, bool indeterminate) => Set(n => (n.ProgressMax, n.Progress) = (max, progress));
             public Builder SetOngoing(bool ongoing) => Set(n => n.Ongoing = ongoing);
-            public Builder SetAutoCancel(bool autoCancel) => Set(n => n.AutoCancel = autoCancel);
-            public Builder SetVisibility(NotificationVisibility visibility) => Set(n => n.Visibility = visibility);
+            public Builder SetAutoCancel(bool autoCancel) => this;
+            public Builder SetVisibility(NotificationVisibility visibility) => this;
             public Builder SetContentIntent(PendingIntent intent) => Set(n => n.ContentIntent = intent);
             public Builder AddAction(Action action) => Set(n => n.Actions.Add(action));
 
@@ -202,19 +199,16 @@ namespace Android.App
 
     public class NotificationChannel : Java.Lang.Object
     {
-        public NotificationChannel(string id, string name, NotificationImportance importance) => (Id, Importance) = (id, importance);
-        public string Id { get; }
-        public NotificationImportance Importance { get; }
+        public NotificationChannel(string id, string name, NotificationImportance importance) { }
         public void EnableVibration(bool enable) { }
         public void EnableLights(bool enable) { }
     }
 
-    /// <summary>Keeps the posted notifications by id and the channels by id.</summary>
+    /// <summary>Keeps the posted notifications by id.</summary>
     public class NotificationManager : Java.Lang.Object
     {
         public Dictionary<int, Notification> Posted { get; } = new();
-        public Dictionary<string, NotificationChannel> Channels { get; } = new();
-        public void CreateNotificationChannel(NotificationChannel channel) => Channels.TryAdd(channel.Id, channel);
+        public void CreateNotificationChannel(NotificationChannel channel) { }
         public void Notify(int id, Notification notification) => Posted[id] = notification;
         public void CancelAll() => Posted.Clear();
     }

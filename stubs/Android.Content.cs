@@ -102,13 +102,12 @@ namespace Android.Content
         public Android.Net.Uri Data { get; set; }
         public string Type { get; private set; }
         public ActivityFlags Flags { get; set; }
-        public List<string> Categories { get; } = new();
         public Dictionary<string, object> Extras { get; } = new();
 
         public Intent SetAction(string action) => Set(() => Action = action);
         public Intent AddFlags(ActivityFlags flags) => Set(() => Flags |= flags);
         public Intent SetFlags(ActivityFlags flags) => Set(() => Flags = flags);
-        public Intent AddCategory(string category) => Set(() => Categories.Add(category));
+        public Intent AddCategory(string category) => this;
         public Intent SetType(string type) => Set(() => Type = type);
         public Intent SetDataAndType(Android.Net.Uri data, string type) => Set(() => (Data, Type) = (data, type));
         public Intent PutExtra(string name, object value) => Set(() => Extras[name] = value);
