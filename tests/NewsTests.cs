@@ -37,9 +37,11 @@ namespace Tests
         }
 
         [Fact]
-        public void ResumeWithoutSavedNewsKeepsTheWebView()
+        public void PushWithoutNotificationShowsNothingAndResumeKeepsTheWebView()
         {
             var activity = Launch.Start();
+            new LiFirebaseMessagingService().OnMessageReceived(new RemoteMessage(null));
+            Assert.False(Device.Notifications.Posted.ContainsKey(100));
             activity.Resume();
             Thread.Sleep(200);
             Assert.IsType<WebView>(activity.ContentView);
