@@ -64,8 +64,9 @@ namespace Android.Content
 
     public class ComponentName : Java.Lang.Object
     {
-        public ComponentName(Type type) => ClassName = type.FullName;
-        public string ClassName { get; }
+        public ComponentName(Type type)
+        {
+        }
     }
 
     public interface IServiceConnection
@@ -87,7 +88,6 @@ namespace Android.Content
         public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraStream = "android.intent.extra.STREAM";
         public const string ExtraIntent = "android.intent.extra.INTENT";
-        public const string ExtraTitle = "android.intent.extra.TITLE";
 
         public Intent()
         {
@@ -112,7 +112,7 @@ namespace Android.Content
         public Intent SetDataAndType(Android.Net.Uri data, string type) => Set(() => (Data, Type) = (data, type));
         public Intent PutExtra(string name, object value) => Set(() => Extras[name] = value);
 
-        public static Intent CreateChooser(Intent target, string title) => new Intent(ActionChooser).PutExtra(ExtraIntent, target).PutExtra(ExtraTitle, title);
+        public static Intent CreateChooser(Intent target, string title) => new Intent(ActionChooser).PutExtra(ExtraIntent, target);
 
         Intent Set(System.Action change)
         {
