@@ -312,12 +312,13 @@ namespace Meltalor.Extractor.Droid
         public void installPackage(StorageEntry packageStorageEntry)
         {
             // The package is first copied into the shared cache folder, then the system is asked
-            // to open it as an APK. NewTask is needed because _context need not be an activity.
+            // to open it as an APK. NewTask is needed because _context need not be an activity, and
+            // the read grant lets the installer open the content URI.
             using (var intent = new Intent(Intent.ActionView))
 
             {
                 intent.SetDataAndType(getLocalUri(packageStorageEntry), "application/vnd.android.package-archive");
-                intent.SetFlags(ActivityFlags.NewTask);
+                intent.SetFlags(ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission);
                 _context.StartActivity(intent);
             }
         }
@@ -411,7 +412,7 @@ namespace Meltalor.Extractor.Droid
 
                 // The authority must match the FileProvider declared in the manifest, and
                 // shared_files must be covered by its paths; otherwise GetUriForFile throws.
-                var uriForFile = FileProvider.GetUriForFile(_context, "toosheh.fileprovider", new Java.IO.File(entry.Uri.AbsolutePath));
+                var uriForFile = FileProvider.GetUriForFile(_context, "toosheh.fileprovider", new Java.IO.File(entry.Uri.LocalPath));
                 return uriForFile;
             }
         }
@@ -483,6 +484,7 @@ namespace Meltalor.Extractor.Droid
         public void launchBrowser(Uri uri)
         {
             var intent = new Intent(Intent.ActionView, AndroidUriFromUri(uri));
+            intent.AddFlags(ActivityFlags.NewTask);
             _context.StartActivity(intent);
         }
 

@@ -233,7 +233,7 @@ namespace Android.App
             }
             else
             {
-                _context.StartActivity(_intent);
+                Device.StartedActivities.Add(_intent);
             }
         }
     }

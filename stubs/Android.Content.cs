@@ -39,7 +39,15 @@ namespace Android.Content
             _ => null,
         };
 
-        public void StartActivity(Intent intent) => Device.StartedActivities.Add(intent);
+        /// <summary>As on Android, only an activity may start one without NewTask.</summary>
+        public void StartActivity(Intent intent)
+        {
+            if (!(this is Activity) && !intent.Flags.HasFlag(ActivityFlags.NewTask))
+            {
+                throw new InvalidOperationException("Calling StartActivity from outside of an activity requires the NewTask flag");
+            }
+            Device.StartedActivities.Add(intent);
+        }
 
         public ComponentName StartService(Intent intent)
         {

@@ -1,5 +1,5 @@
 // Stand-in for AndroidX's FileProvider (Android only, not served): content URIs for files under the
-// app's cache folder, for an authority that the app's AndroidManifest.xml declares.
+// app's cache folder, for an authority that the app's AndroidManifest.xml declares; the path is escaped.
 using Android.Content;
 using System;
 using System.IO;
@@ -24,7 +24,7 @@ namespace AndroidX.Core.Content
             {
                 throw new ArgumentException("Failed to find configured root that contains " + file);
             }
-            return Android.Net.Uri.Parse($"content://{authority}/{relative}");
+            return Android.Net.Uri.Parse($"content://{authority}/{string.Join('/', relative.Split('/').Select(Uri.EscapeDataString))}");
         }
     }
 }

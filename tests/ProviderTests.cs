@@ -116,10 +116,10 @@ namespace Tests
         public void InstallPackageAndLaunchBrowserStartViewIntents()
         {
             var provider = Start();
-            provider.installPackage(Store(provider, "app.apk"));
+            provider.installPackage(Store(provider, "my app.apk"));
             var install = Device.StartedActivities[^1];
-            Assert.Equal((Intent.ActionView, "application/vnd.android.package-archive", ActivityFlags.NewTask), (install.Action, install.Type, install.Flags));
-            Assert.Equal("content://toosheh.fileprovider/shared_files/app.apk", install.Data.ToString());
+            Assert.Equal((Intent.ActionView, "application/vnd.android.package-archive", ActivityFlags.NewTask | ActivityFlags.GrantReadUriPermission), (install.Action, install.Type, install.Flags));
+            Assert.Equal("content://toosheh.fileprovider/shared_files/my%20app.apk", install.Data.ToString());
 
             provider.launchBrowser(new Uri("https://www.example.org/news"));
             var browse = Device.StartedActivities[^1];
