@@ -403,11 +403,11 @@ namespace Meltalor.Extractor.Droid
             using (var javaFolder = new Java.IO.File(_context.CacheDir, "shared_files"))
 
             using (var sharedFilesStorage = FileStorgeProvider.CreateStorage(javaFolder.AbsolutePath, true))
-            using (var sourcetStream = storageItemEntry.Parent.OpenStreamRead(name))
+            using (var sourceStream = storageItemEntry.Parent.OpenStreamRead(name))
             using (var sharedStream = sharedFilesStorage.CreateStream(name, true))
             {
 
-                sourcetStream.CopyTo(sharedStream);
+                sourceStream.CopyTo(sharedStream);
                 var entry = sharedFilesStorage.GetEntry(name);
 
                 // The authority must match the FileProvider declared in the manifest, and
@@ -644,13 +644,13 @@ namespace Meltalor.Extractor.Droid
         public string Body { get; set; }
         public string Title { get; internal set; }
 
-        public static string GedLastNotificationFilePath(Context context)
+        public static string GetLastNotificationFilePath(Context context)
         {
             return System.IO.Path.Combine(context.FilesDir.AbsolutePath, "LastNotification");
         }
         public static bool Exists(Context context)
         {
-            return File.Exists(GedLastNotificationFilePath(context));  
+            return File.Exists(GetLastNotificationFilePath(context));  
         }
 
         /// <summary>
@@ -658,7 +658,7 @@ namespace Meltalor.Extractor.Droid
         /// </summary>
         public async Task Save(Context context)
         {
-            var path = GedLastNotificationFilePath(context);
+            var path = GetLastNotificationFilePath(context);
             var content = System.Text.Json.JsonSerializer.Serialize(this);
             await System.IO.File.WriteAllTextAsync(path, content);
         }
@@ -671,7 +671,7 @@ namespace Meltalor.Extractor.Droid
         {
             try
             {
-                var path = GedLastNotificationFilePath(context);
+                var path = GetLastNotificationFilePath(context);
                 var content = await System.IO.File.ReadAllTextAsync(path);
                 var result = System.Text.Json.JsonSerializer.Deserialize<NotificationData>(content);
                 return result;
@@ -797,19 +797,19 @@ namespace Meltalor.Extractor.Droid
         private void on_is_start_changed(object sender, EventArgs e)
         {
 
-            var appStaterControllerService = LiApp.Current.appState;
+            var appState = LiApp.Current.appState;
 
-            if (appStaterControllerService.is_extracting)
+            if (appState.is_extracting)
             {
                 _notifyBuilder.SetContentTitle(LiApp.Current.Title);
                 _notifyBuilder.SetSubText(string.Empty);
-                _notifyBuilder.SetContentText(appStaterControllerService.statusMessage);
+                _notifyBuilder.SetContentText(appState.statusMessage);
                 notifyManager.Notify(NOTIFICATION_ID, _notifyBuilder.Build());
                 return;
             }
 
             _notifyBuilder.SetSubText(string.Empty);
-            _notifyBuilder.SetContentText(appStaterControllerService.statusMessage);
+            _notifyBuilder.SetContentText(appState.statusMessage);
             _notifyBuilder.SetProgress(0, 0, false);
             notifyManager.Notify(NOTIFICATION_ID, _notifyBuilder.Build());
 
@@ -823,8 +823,8 @@ namespace Meltalor.Extractor.Droid
         private void on_progressValue_changed(object sender, EventArgs e)
         {
 
-            var appStaterControllerService = LiApp.Current.appState;
-            _notifyBuilder.SetContentText(appStaterControllerService.statusMessage);
+            var appState = LiApp.Current.appState;
+            _notifyBuilder.SetContentText(appState.statusMessage);
             _notifyBuilder.SetSubText($"{LiApp.Current.ProgressValue}%");
             _notifyBuilder.SetProgress(100, LiApp.Current.ProgressValue, false);
             notifyManager.Notify(NOTIFICATION_ID, _notifyBuilder.Build());
@@ -837,7 +837,7 @@ namespace Meltalor.Extractor.Droid
         /// Builds the single builder reused by every later update; it must exist before
         /// InitForegroundNotification adds the Cancel action.
         /// </summary>
-        private void initNotifitication()
+        private void initNotification()
         {
             var intent = new Android.Content.Intent(this, typeof(LiDroidMainActivity));
             intent.AddFlags(Android.Content.ActivityFlags.NewTask);
@@ -957,7 +957,7 @@ namespace Meltalor.Extractor.Droid
             CheckPersistedUrisPermissions();
 
 
-            initNotifitication();
+            initNotification();
 
             InitForegroundNotification();
             _isInit = true;
