@@ -47,7 +47,7 @@ namespace Meltalor.Extractor.Droid
             base.OnCreate();
             // Firebase is initialized before the topic subscription, because
             // FirebaseMessaging.Instance needs a default FirebaseApp.
-            var app = FirebaseApp.InitializeApp(this);
+            FirebaseApp.InitializeApp(this);
             FirebaseMessaging.Instance.SubscribeToTopic("news");
         }
     }
@@ -108,8 +108,7 @@ namespace Meltalor.Extractor.Droid
 
                 var bluetoothManager = _context.GetSystemService(Context.BluetoothService) as BluetoothManager;
                 var btAdapter = bluetoothManager.Adapter;
-                var name = btAdapter?.Name;
-                return name;
+                return btAdapter?.Name;
             }
         }
 
@@ -412,8 +411,7 @@ namespace Meltalor.Extractor.Droid
 
                 // The authority must match the FileProvider declared in the manifest, and
                 // shared_files must be covered by its paths; otherwise GetUriForFile throws.
-                var uriForFile = FileProvider.GetUriForFile(_context, "toosheh.fileprovider", new Java.IO.File(entry.Uri.LocalPath));
-                return uriForFile;
+                return FileProvider.GetUriForFile(_context, "toosheh.fileprovider", new Java.IO.File(entry.Uri.LocalPath));
             }
         }
 
@@ -673,8 +671,7 @@ namespace Meltalor.Extractor.Droid
             {
                 var path = GetLastNotificationFilePath(context);
                 var content = await System.IO.File.ReadAllTextAsync(path);
-                var result = System.Text.Json.JsonSerializer.Deserialize<NotificationData>(content);
-                return result;
+                return System.Text.Json.JsonSerializer.Deserialize<NotificationData>(content);
             }
             catch {
                 return null;

@@ -85,7 +85,7 @@ namespace Meltalor.Extractor.Droid
 
 
             var imageUri = Android.Net.Uri.Parse(notificationData.ImageUrl);
-            imageView.SetImageURI(Android.Net.Uri.Parse(imageUri.ToString()));
+            imageView.SetImageURI(imageUri);
             imageView.LayoutParameters = new RelativeLayout.LayoutParams(-1, -1);
             imageView.SetScaleType(ImageView.ScaleType.CenterInside);
             linearlayout.AddView(labelMessage);
