@@ -65,7 +65,7 @@ namespace Meltalor.Extractor.Droid
         {
             ImageView imageView = new ImageView(this);
             imageView.SetImageResource(Resource.Mipmap.splash);
-            imageView.LayoutParameters = new RelativeLayout.LayoutParams(-1, -1);
+            imageView.LayoutParameters = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             imageView.SetScaleType(ImageView.ScaleType.CenterInside);
             SetContentView(imageView);
         }
@@ -86,7 +86,7 @@ namespace Meltalor.Extractor.Droid
 
             var imageUri = Android.Net.Uri.Parse(notificationData.ImageUrl);
             imageView.SetImageURI(imageUri);
-            imageView.LayoutParameters = new RelativeLayout.LayoutParams(-1, -1);
+            imageView.LayoutParameters = new RelativeLayout.LayoutParams(ViewGroup.LayoutParams.MatchParent, ViewGroup.LayoutParams.MatchParent);
             imageView.SetScaleType(ImageView.ScaleType.CenterInside);
             linearlayout.AddView(labelMessage);
             linearlayout.AddView(imageView);

@@ -45,6 +45,14 @@ namespace Android.Views
         public LayoutDirection LayoutDirection { get; set; }
         public Handler Handler { get; } = new Handler();
     }
+
+    public class ViewGroup
+    {
+        public class LayoutParams
+        {
+            public const int MatchParent = -1;
+        }
+    }
 }
 
 namespace Android.Widget
