@@ -232,7 +232,7 @@ namespace Meltalor.Extractor.Droid
             _webView.Settings.SetSupportMultipleWindows(true);
 
 
-            //Setting WebView LayoutType to Hardware (high performance)
+            //Setting WebView LayerType to Hardware (high performance)
             _webView.SetLayerType(LayerType.Hardware, null);
 
         }
